@@ -106,6 +106,8 @@ public class EnemyBehaviour : MonoBehaviour {
 													 NotificationType.OnSpeedUp);
 		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnPlayerDestroyed),
 													 NotificationType.OnPlayerDestroyed);
+		NotificationCenter.defaultCenter.addListener(new OnNotificationDelegate(OnPlayerHitFromBack),
+													 NotificationType.OnPlayerHitFromBack);
 	}
 	
 	void OnDisable()
@@ -116,6 +118,8 @@ public class EnemyBehaviour : MonoBehaviour {
 													 NotificationType.OnSpeedUp);
 		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnPlayerDestroyed),
 													 NotificationType.OnPlayerDestroyed);
+		NotificationCenter.defaultCenter.removeListener(new OnNotificationDelegate(OnPlayerHitFromBack),
+													 NotificationType.OnPlayerHitFromBack);
 	}
 	
 	void LateUpdate()
@@ -391,9 +395,9 @@ public class EnemyBehaviour : MonoBehaviour {
 	public void Destroyed()
     {
         dead = true;
+		deadTimeCounter = 0.0f;
 		if(EnemyExplodeWhenDead)
 		{
-			deadTimeCounter = 0.0f;
 			Fire.emit = true;
 			Instantiate(ExplosionPrefab, transform.position, transform.rotation);
 			if(ShadowTexture)

@@ -152,6 +152,21 @@ public class EnemyTests : SceneTest
 	}
 
 	[Fact]
+	public void AReusedRunnerStaysDeadForFiveSecondsEachTime()
+	{
+		for(int life = 0; life < 2; life++)
+		{
+			EnemyBehaviour runner = Spawned(1);
+			Step(10);
+			runner.ReceiveDamage(5f);
+			Step(240);
+			Assert.True(runner.gameObject.activeSelf && runner.Dead);
+			Step(20);
+			Assert.False(runner.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void AHitSlowsTowardTheBackHitSpeedThenEasesBack()
 	{
 		EnemyBehaviour shooter = Spawned(0);
@@ -170,6 +185,16 @@ public class EnemyTests : SceneTest
 		EnemyBehaviour runner = Spawned(1);
 		runner.HitPlayer();
 		Assert.True(runner.Dead && runner.EnemyAnimationComponent.IsPlaying("Dead"));
+	}
+
+	[Fact]
+	public void AHitFromBackSlowsEveryRunningEnemy()
+	{
+		EnemyBehaviour enemy = Spawned(1);
+		Step(20);
+		Post(new Notification(NotificationType.OnPlayerHitFromBack));
+		Step(25);
+		Assert.InRange(enemy.FinalSpeed, 5f, 9f);
 	}
 
 	[Fact]
