@@ -7,11 +7,6 @@ public class EnemyTests : SceneTest
 {
 	static readonly float[] laneX = { -4f, -2f, 0f, 2f, 4f };
 
-	static GameObject[] Active()
-	{
-		return Enumerable.Range(0, 5).Select(Pooled).Where(enemy => enemy.activeSelf).ToArray();
-	}
-
 	[Fact]
 	public void SpawnOneTurnsOnePooledEnemyActiveAtALaneUntilAllAreActive()
 	{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -51,18 +52,21 @@ public abstract class SceneTest : IDisposable
 		return GameObject.Find("GameLogic").transform.GetChild(index).gameObject;
 	}
 
+	protected static GameObject[] Active()
+	{
+		return Enumerable.Range(0, 5).Select(Pooled).Where(enemy => enemy.activeSelf).ToArray();
+	}
+
 	// Spawns until the pooled enemy at the index is in play; the others spawned meanwhile go back
 	// to the pool.
 	protected static EnemyBehaviour Spawned(int index)
 	{
-		bool[] wasActive = new bool[5];
-		for(int i = 0; i < 5; i++)
-			wasActive[i] = Pooled(i).activeSelf;
+		GameObject[] wasActive = Active();
 		while(!Pooled(index).activeSelf)
 			Post(new Notification(NotificationType.OnSpawnEnemy));
-		for(int i = 0; i < 5; i++)
-			if(i != index && !wasActive[i])
-				Pooled(i).SetActive(false);
+		foreach(GameObject enemy in Active())
+			if(enemy != Pooled(index) && !wasActive.Contains(enemy))
+				enemy.SetActive(false);
 		Step(1);
 		return Pooled(index).GetComponent<EnemyBehaviour>();
 	}
