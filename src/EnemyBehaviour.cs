@@ -383,12 +383,16 @@ public class EnemyBehaviour : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Returns the enemy to the pool; velocities are cleared so a reused enemy starts still.
+	/// Returns the enemy to the pool; velocities and any hit recovery are cleared so a reused enemy starts still, at its own speed.
 	/// </summary>
 	void OnMyBecameInvisible()
 	{
 		rigidbody.velocity = Vector3.zero;
 		rigidbody.angularVelocity = Vector3.zero;
+		playerHitBack = false;
+		returnToNormal = false;
+		timeForStop = 0.0f;
+		timeForNormalize = 0.0f;
 		gameObject.SetActive(false);
 	}
 	
@@ -492,6 +496,7 @@ public class EnemyBehaviour : MonoBehaviour {
 	void OnPlayerDestroyed(Notification note)
 	{
 		playerDestroyed = true;
+		timeForStop = 0.0f;
 	}
 	
 	void OnPlayerHitFromBack(Notification note)

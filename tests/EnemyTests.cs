@@ -180,6 +180,18 @@ public class EnemyTests : SceneTest
 		EnemyBehaviour runner = Spawned(1);
 		runner.HitPlayer();
 		Assert.True(runner.Dead && runner.EnemyAnimationComponent.IsPlaying("Dead"));
+		Step(260);
+		runner = Spawned(1);
+		Step(10);
+		Assert.Equal(10f, runner.FinalSpeed);
+
+		// A shooter does not stop when the player dies during the slowdown.
+		shooter.HitPlayer();
+		Step(10);
+		Post(new Notification(NotificationType.OnPlayerDestroyed));
+		float speed = shooter.FinalSpeed;
+		Step(50);
+		Assert.Equal(speed, shooter.FinalSpeed);
 	}
 
 	[Fact]
