@@ -248,8 +248,6 @@ public class EnemyBehaviour : MonoBehaviour {
 				rigidbody.velocity = enemyDir;
 				if(EnemyStopWhenPlayerDead)
 					timeForStop += Time.deltaTime * SMOOTH_STOP;
-				else
-					timeForStop = timeForStop;
 				if(timeForStop < TIME_TO_STOP)
 				{
 					FinalSpeed = Mathf.Lerp(FinalSpeed, 0.0f, timeForStop);
@@ -413,10 +411,10 @@ public class EnemyBehaviour : MonoBehaviour {
 			rigidbody.constraints = RigidbodyConstraints.None;
 			rigidbody.isKinematic = false;
 			rigidbody.useGravity = true;
-			rigidbody.velocity = new Vector3(0.0f,0.0f,0.0f);
+			rigidbody.velocity = Vector3.zero;
 			// The backward impulse is 30 to 100 percent of the current forward speed, taken from
 			// -enemyDir.z.
-			rigidbody.AddForceAtPosition(new Vector3(Random.Range(-10.0f, 10.0f), Random.Range(10.0f, 17.0f), Random.Range(-enemyDir.z * 0.3f, -enemyDir.z)),new Vector3((float)Random.Range(-20,20),0,0),ForceMode.Impulse);
+			rigidbody.AddForceAtPosition(new Vector3(Random.Range(-10.0f, 10.0f), Random.Range(10.0f, 17.0f), Random.Range(-enemyDir.z * 0.3f, -enemyDir.z)),new Vector3(Random.Range(-20,20),0,0),ForceMode.Impulse);
 		}
 		else
 		{
@@ -476,21 +474,17 @@ public class EnemyBehaviour : MonoBehaviour {
 		
 		
 			LeftFire.enableEmission = bEnable;
-			var list_LeftChildrenParticles = LeftFire.gameObject.GetComponentsInChildren<ParticleSystem>();
-			foreach(var item in list_LeftChildrenParticles)
+			foreach(var item in LeftFire.gameObject.GetComponentsInChildren<ParticleSystem>())
 			{
 				item.enableEmission = bEnable;
 			}
 			
 			
 			RightFire.enableEmission = bEnable;
-			var list_RightChildrenParticles = RightFire.gameObject.GetComponentsInChildren<ParticleSystem>();
-			foreach(var item in list_RightChildrenParticles)
+			foreach(var item in RightFire.gameObject.GetComponentsInChildren<ParticleSystem>())
 			{
 				item.enableEmission = bEnable;
 			}
-		
-		return;
 	}
 	
 	void OnPlayerDestroyed(Notification note)
