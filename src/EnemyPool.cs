@@ -161,25 +161,25 @@ public class EnemyPool : MonoBehaviour {
 		Enemies[enemyIndex].SetActive(true);
 		Enemies[enemyIndex].transform.position = PositionForEnemy[enemyPosition].position;
 		Enemies[enemyIndex].transform.rotation = Quaternion.identity;
-		EnemyBehaviour temp = Enemies[enemyIndex].GetComponent<EnemyBehaviour>();
+		EnemyBehaviour enemy = Enemies[enemyIndex].GetComponent<EnemyBehaviour>();
 		// New enemies take the speed accumulated from all speed-ups so far, not the prefab
 		// default.
-		temp.Speed = EnemiesActualSpeed;
-		temp.EditableSpeed = EnemiesActualSpeed;
-		temp.TouchedScreen = ActualTouchScreen;
-		if(temp.PlayerIsDead)
-			temp.PlayerIsDead = false;
-		temp.HP = HitPoints;
-		temp.Dead = false;
-		if(temp.Fire != null)
-		temp.Fire.emit = false;
-		temp.WaterSplash = false;
-		temp.Bullets = FireBullets;
-		temp.collider.enabled = true;
-		if(temp.EnemyAnimationComponent != null)
+		enemy.Speed = EnemiesActualSpeed;
+		enemy.EditableSpeed = EnemiesActualSpeed;
+		enemy.TouchedScreen = ActualTouchScreen;
+		if(enemy.PlayerIsDead)
+			enemy.PlayerIsDead = false;
+		enemy.HP = HitPoints;
+		enemy.Dead = false;
+		if(enemy.Fire != null)
+		enemy.Fire.emit = false;
+		enemy.WaterSplash = false;
+		enemy.Bullets = FireBullets;
+		enemy.collider.enabled = true;
+		if(enemy.EnemyAnimationComponent != null)
 		{
-			temp.EnemyAnimationComponent.gameObject.GetComponent<Animation>().CrossFade(temp.RunAnimationName, 0.1f);
-			temp.EnemyAnimationComponent[temp.RunAnimationName].speed = temp.RunAnimationSpeed;
+			enemy.EnemyAnimationComponent.gameObject.GetComponent<Animation>().CrossFade(enemy.RunAnimationName, 0.1f);
+			enemy.EnemyAnimationComponent[enemy.RunAnimationName].speed = enemy.RunAnimationSpeed;
 		}
 	}
 	
